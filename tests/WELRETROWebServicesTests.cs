@@ -15,7 +15,7 @@ namespace VS_Web_Framework.Tests
         private static string BaseDirectory = AppDomain.CurrentDomain.BaseDirectory;
 
         // Changes an appSettings value in the configuration that Mono's ConfigurationManager holds; the tests run one at a time.
-        public static void SetAppSetting(string key, string value)
+        internal static void SetAppSetting(string key, string value)
         {
             ConfigurationManager.GetSection("appSettings");
             object configSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);

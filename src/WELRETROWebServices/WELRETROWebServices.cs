@@ -338,7 +338,6 @@ namespace VS_WebFramework
                         networkCredential.UserName = userName;
                         networkCredential.Password = password;
                         client.Port = port;
-                        client.UseDefaultCredentials = true;
                         client.Credentials = networkCredential;
 
                     }
@@ -413,7 +412,6 @@ namespace VS_WebFramework
                          }
                         else
                            client.EnableSsl = true;
-                        client.UseDefaultCredentials = true;
 
                         client.Credentials = networkCredential;
 
@@ -460,7 +458,6 @@ namespace VS_WebFramework
                             }
                         }
 
-                        client.UseDefaultCredentials = true;
                         client.Credentials = networkCredential;
 
                         client.Send(mail);
@@ -522,7 +519,6 @@ namespace VS_WebFramework
                     else
                         client.EnableSsl = false;
                     
-                    client.UseDefaultCredentials = true;
 
                     client.Credentials = networkCredential;
 
