@@ -16,6 +16,11 @@ namespace VS_Web_Framework.Tests
 
         public LFIDBConnectionTests()
         {
+            ResetStaffComData();
+        }
+
+        internal static void ResetStaffComData()
+        {
             using (OdbcConnection connection = new OdbcConnection(DSN))
             {
                 connection.Open();

@@ -28,13 +28,13 @@ namespace VS_Web_Framework.Tests
         private WELRETROWebServices WebServices = new WELRETROWebServices();
         private string Subject = "Notice " + Guid.NewGuid();
 
-        // The stored message whose subject is the given one, as the server wrote it.
-        internal static string ReceivedMail(string subject)
+        // The stored message that holds the given header line, as the server wrote it.
+        internal static string ReceivedMail(string header)
         {
             foreach (string file in Directory.GetFiles(Path.Combine(Maildir, "new")))
             {
                 string mail = File.ReadAllText(file);
-                if (mail.Contains("Subject: " + subject))
+                if (mail.Contains(header + "\n"))
                     return mail;
             }
             return null;
@@ -57,21 +57,21 @@ namespace VS_Web_Framework.Tests
         {
             string xml = EmailXML("<NetCredential>1</NetCredential><Host>localhost</Host><Port>2525</Port><EnableSSL>false</EnableSSL><Message>Line one[br]Line two</Message>");
             Assert.Equal("", WebServices.SendEmail(xml, false, "The given message"));
-            string mail = ReceivedMail(Subject);
+            string mail = ReceivedMail("Subject: " + Subject);
             Assert.Contains("X-RcptTo: jane@example.com", mail);
             Assert.Contains("X-MailFrom: office@example.com", mail);
             Assert.Contains("The given message", mail);
 
             Subject = "Notice " + Guid.NewGuid();
             Assert.Equal("", WebServices.SendEmail(EmailXML("<NetCredential>1</NetCredential><Host>localhost</Host><Port>2525</Port><EnableSSL>false</EnableSSL><Message>Line one[br]Line two</Message>"), true, ""));
-            Assert.Contains("Line one<br>Line two", ReceivedMail(Subject));
+            Assert.Contains("Line one<br>Line two", ReceivedMail("Subject: " + Subject));
         }
 
         [Fact]
         public void SendEmailThroughConfigMailSettings()
         {
             Assert.Equal("", WebServices.SendEmail(EmailXML("<NetCredential>1</NetCredential><Message>From the config</Message>"), true, ""));
-            Assert.Contains("From the config", ReceivedMail(Subject));
+            Assert.Contains("From the config", ReceivedMail("Subject: " + Subject));
         }
 
         [Fact]
@@ -82,7 +82,7 @@ namespace VS_Web_Framework.Tests
             string xml = EmailXML("<Host>localhost</Host><Port>2525</Port><EnableSSL>0</EnableSSL><Message>" + template + "</Message><FirstName>Jane</FirstName><LastName>Doe</LastName>" +
                 "<LocationName>Main Office</LocationName><LocationPhone>555-0100</LocationPhone><Applicantid>42</Applicantid><LinkExpires>7</LinkExpires>");
             Assert.Equal("", WebServices.SendEmail(xml, true, ""));
-            Assert.Contains("Dear Jane Doe,<br>welcome to Main Office (555-0100), applicant 42, link expires in 7 days.", ReceivedMail(Subject));
+            Assert.Contains("Dear Jane Doe,<br>welcome to Main Office (555-0100), applicant 42, link expires in 7 days.", ReceivedMail("Subject: " + Subject));
             File.Delete(template);
         }
 
@@ -90,15 +90,15 @@ namespace VS_Web_Framework.Tests
         public void SendEmailCriteriaInlineAndFromFile()
         {
             Assert.Equal("", WebServices.SendEmail(Criteria(Subject)));
-            Assert.Contains("Inline body", ReceivedMail(Subject));
-            Assert.Contains("X-RcptTo: jane@example.com", ReceivedMail(Subject));
+            Assert.Contains("Inline body", ReceivedMail("Subject: " + Subject));
+            Assert.Contains("X-RcptTo: jane@example.com", ReceivedMail("Subject: " + Subject));
 
             string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
             File.WriteAllText(Path.Combine(baseDirectory, "EmailTemplate.txt"), "Hello @NAME, your code is @CODE.");
             AspNetApplication application = (AspNetApplication)ApplicationHost.CreateApplicationHost(typeof(AspNetApplication), "/", baseDirectory);
             Subject = "Notice " + Guid.NewGuid();
             Assert.Equal("", application.SendEmailFromFile(Subject, "EmailTemplate.txt"));
-            Assert.Contains("Hello Jane, your code is 1234.", ReceivedMail(Subject));
+            Assert.Contains("Hello Jane, your code is 1234.", ReceivedMail("Subject: " + Subject));
         }
 
         [Fact]
@@ -109,13 +109,13 @@ namespace VS_Web_Framework.Tests
             try
             {
                 Assert.Equal("", WebServices.SendEmail(Criteria(Subject)));
-                Assert.Contains("X-RcptTo: qa.recipient@example.com", ReceivedMail(Subject));
-                Assert.Contains("X-MailFrom: qa.sender@example.com", ReceivedMail(Subject));
+                Assert.Contains("X-RcptTo: qa.recipient@example.com", ReceivedMail("Subject: " + Subject));
+                Assert.Contains("X-MailFrom: qa.sender@example.com", ReceivedMail("Subject: " + Subject));
 
                 // With NetCredential 1 the XML's sender and recipient stand.
                 Subject = "Notice " + Guid.NewGuid();
                 Assert.Equal("", WebServices.SendEmail(EmailXML("<NetCredential>1</NetCredential><Host>localhost</Host><Port>2525</Port><EnableSSL>false</EnableSSL>"), true, "Body"));
-                Assert.Contains("X-RcptTo: jane@example.com", ReceivedMail(Subject));
+                Assert.Contains("X-RcptTo: jane@example.com", ReceivedMail("Subject: " + Subject));
             }
             finally
             {
@@ -131,7 +131,7 @@ namespace VS_Web_Framework.Tests
             criteria.EnableSSL = "Y";
             Assert.NotEqual("", WebServices.SendEmail(criteria));
             Assert.NotEqual("", WebServices.SendEmail(EmailXML("<NetCredential>1</NetCredential><Host>localhost</Host><Port>1</Port><EnableSSL>false</EnableSSL>"), true, "Body"));
-            Assert.Null(ReceivedMail(Subject));
+            Assert.Null(ReceivedMail("Subject: " + Subject));
         }
     }
 }
