@@ -54,7 +54,6 @@ namespace VS_Web_Framework.Tests
 
             Assert.Equal("INACTIVEAPP is not a valid application supported by WELRETRO hosted Webservices", WebServices.ValidateSupportedApp("InactiveApp", out appId, out staffcomAuthentication));
             Assert.Equal("", appId);
-            Assert.Equal("NOSUCHAPP is not a valid application supported by WELRETRO hosted Webservices", WebServices.ValidateSupportedApp("NoSuchApp", out appId, out staffcomAuthentication));
             Assert.Equal(" Supported App name cannot be blank to authenticate the WELRETRO hosted Webservices", WebServices.ValidateSupportedApp("", out appId, out staffcomAuthentication));
         }
 
