@@ -55,15 +55,15 @@ namespace VS_Web_Framework.Tests
         [Fact]
         public void SendEmailWithGivenOrXMLMessage()
         {
-            string xml = EmailXML("<NetCredential>1</NetCredential><Host>localhost</Host><Port>2525</Port><EnableSSL>false</EnableSSL><Message>Line one[br]Line two</Message>");
-            Assert.Equal("", WebServices.SendEmail(xml, false, "The given message"));
+            string fields = "<NetCredential>1</NetCredential><Host>localhost</Host><Port>2525</Port><EnableSSL>false</EnableSSL><Message>Line one[br]Line two</Message>";
+            Assert.Equal("", WebServices.SendEmail(EmailXML(fields), false, "The given message"));
             string mail = ReceivedMail("Subject: " + Subject);
             Assert.Contains("X-RcptTo: jane@example.com", mail);
             Assert.Contains("X-MailFrom: office@example.com", mail);
             Assert.Contains("The given message", mail);
 
             Subject = "Notice " + Guid.NewGuid();
-            Assert.Equal("", WebServices.SendEmail(EmailXML("<NetCredential>1</NetCredential><Host>localhost</Host><Port>2525</Port><EnableSSL>false</EnableSSL><Message>Line one[br]Line two</Message>"), true, ""));
+            Assert.Equal("", WebServices.SendEmail(EmailXML(fields), true, ""));
             Assert.Contains("Line one<br>Line two", ReceivedMail("Subject: " + Subject));
         }
 
