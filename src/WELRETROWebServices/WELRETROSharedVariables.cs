@@ -5,12 +5,12 @@ namespace VS_WebFramework
 {
     public class WELRETROSharedVariables
     {
-        //StaffCom database username and password
-        public static string StaffComDBUserID = "dba";
-        public static string StaffComDBUserPassword = "<db-password>";
+        //StaffCom database username and password, from appSettings
+        public static string StaffComDBUserID = ConfigurationManager.AppSettings.Get("StaffComDBUserID");
+        public static string StaffComDBUserPassword = ConfigurationManager.AppSettings.Get("StaffComDBUserPassword");
 
-        public static string ScWebServicesDBUserID = "dba";
-        public static string ScWebServicesDBUserPassword = "<db-password>";
+        public static string ScWebServicesDBUserID = ConfigurationManager.AppSettings.Get("ScWebServicesDBUserID");
+        public static string ScWebServicesDBUserPassword = ConfigurationManager.AppSettings.Get("ScWebServicesDBUserPassword");
 
         public static string DotNetScWebServicesPBL = "sc_webservices.pbl";
 
