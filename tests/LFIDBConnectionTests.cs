@@ -1,7 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Data.Odbc;
+using System.IO;
+using System.Threading;
 using VS_WebFramework;
 using Xunit;
 
@@ -11,6 +14,7 @@ namespace VS_Web_Framework.Tests
     public class LFIDBConnectionTests
     {
         private static string DSN = ConfigurationManager.AppSettings.Get("StaffComDSN");
+        private static string DownDSN = DSN.Replace("Database=staffcom", "Database=nosuchdatabase");
         private LFIDBConnection DBConnection = new LFIDBConnection();
         private WELRETROWebServices WebServices = new WELRETROWebServices();
 
@@ -38,6 +42,7 @@ namespace VS_Web_Framework.Tests
         public void FormatStringThroughDatabase()
         {
             Assert.Equal("ab cd 12", WebServices.FormatString("a-b c'd! 1.2", DSN));
+            Assert.Equal("a-b", WebServices.FormatString("a-b", DownDSN));
         }
 
         [Fact]
@@ -55,6 +60,16 @@ namespace VS_Web_Framework.Tests
             Assert.Equal("INACTIVEAPP is not a valid application supported by WELRETRO hosted Webservices", WebServices.ValidateSupportedApp("InactiveApp", out appId, out staffcomAuthentication));
             Assert.Equal("", appId);
             Assert.Equal(" Supported App name cannot be blank to authenticate the WELRETRO hosted Webservices", WebServices.ValidateSupportedApp("", out appId, out staffcomAuthentication));
+
+            WELRETROWebServicesTests.SetAppSetting("WebServicesDSN", DownDSN);
+            try
+            {
+                Assert.Equal("Error in connecting to database " + DownDSN, WebServices.ValidateSupportedApp("ACTIVEAPP", out appId, out staffcomAuthentication));
+            }
+            finally
+            {
+                WELRETROWebServicesTests.SetAppSetting("WebServicesDSN", DSN);
+            }
         }
 
         [Fact]
@@ -68,7 +83,7 @@ namespace VS_Web_Framework.Tests
             connection = DBConnection.getSQLServerConnection(DSN);
             Assert.True(DBConnection.isConnected(connection));
             DBConnection.closeConnection(connection);
-            Assert.Null(DBConnection.getSQLServerConnection(DSN.Replace("Database=staffcom", "Database=nosuchdatabase")));
+            Assert.Null(DBConnection.getSQLServerConnection(DownDSN));
         }
 
         [Fact]
@@ -106,6 +121,35 @@ namespace VS_Web_Framework.Tests
             DataTable dataTable = new DataTable();
             DBConnection.ExecuteSEL(dataTable, "select app_name from supported_apps where active_indicator = 'Y'", DSN);
             Assert.Equal(new[] { "NULLFLAGAPP" }, ColumnValues(dataTable, "app_name"));
+        }
+
+        [Fact]
+        public void FailedSelectsAndCommandsLogTheErrorAndCloseTheirConnections()
+        {
+            string table = "no_such_table_" + Guid.NewGuid().ToString("N");
+            int connectionCount = StaffComConnectionCount();
+            DBConnection.ExecuteSEL(new DataSet(), "select * from " + table + " where n = 1", DSN);
+            DBConnection.ExecuteSEL(new DataSet(), "select * from " + table + " where n = 2", DSN, "", "N");
+            DBConnection.ExecuteSEL(new DataSet(), "select * from " + table + " where n = ? and 3 = 3", DSN, new List<OdbcParameter> { new OdbcParameter("n", 3) });
+            DBConnection.ExecuteSEL(new DataTable(), "select * from " + table + " where n = 4", DSN);
+            DBConnection.ExecuteSEL(new DataSet(), "select * from " + table + " where n = 5", DBConnection.getConnection(DSN));
+            DBConnection.ExecuteCommand("delete from " + table + " where n = 6", DSN);
+
+            string errors = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "DBConnectionError.txt");
+            foreach (string sql in new[] { "n = 1", "n = 2", "n = ? and 3 = 3", "n = 4" })
+                Assert.Contains("\n SQL=select * from " + table + " where " + sql + "\n", errors);
+            for (int i = 0; i < 50 && StaffComConnectionCount() > connectionCount; i++)
+                Thread.Sleep(100);
+            Assert.True(StaffComConnectionCount() <= connectionCount);
+        }
+
+        private static int StaffComConnectionCount()
+        {
+            using (OdbcConnection connection = new OdbcConnection(DSN))
+            {
+                connection.Open();
+                return Convert.ToInt32(new OdbcCommand("select count(*) from pg_stat_activity where datname = 'staffcom'", connection).ExecuteScalar());
+            }
         }
 
         [Fact]

@@ -31,6 +31,9 @@ namespace VS_Web_Framework.Tests
         public void FailingStatementOnSQLServer()
         {
             Assert.Contains("no such table: no_such_table", DBConnection.ExecuteCommandSQLServer("delete from no_such_table", SQLServerDSN, ""));
+            // With a pool of one connection, the next command only gets a connection if the failed one was closed.
+            Assert.Contains("no such table: no_such_table", DBConnection.ExecuteCommandSQLServer("delete from no_such_table", SQLServerDSN + ";Max Pool Size=1;Connect Timeout=2", ""));
+            Assert.Equal("", DBConnection.ExecuteCommandSQLServer("select 1", SQLServerDSN + ";Max Pool Size=1;Connect Timeout=2", ""));
             Assert.Null(DBConnection.ExecuteSELSQLServer("select * from no_such_table", SQLServerDSN, ""));
         }
     }

@@ -284,7 +284,7 @@ namespace VS_WebFramework
             as_convertedstring = "Select sf_convertstring('" + (aSourceString ?? "").Replace("'", "''") + "', 'AN', ' ', '') as convertedstring from dummy";
             aConnection.ExecuteSEL(aData, as_convertedstring, aDSNName);
 
-            if (aData == null) return aSourceString;
+            if (aData == null || aData.Tables.Count == 0) return aSourceString;
             if (aData.Tables[0].Rows.Count == 0) return aSourceString;
             return aData.Tables[0].Rows[0]["convertedstring"].ToString();
 
@@ -598,7 +598,7 @@ namespace VS_WebFramework
             string as_SupportedAppDetailsSQL = "select supported_app_id as SupportedAppId, Isnull(staffcom_authentication, 'N') as StaffComAuthentication from supported_apps where active_indicator = 'Y' and app_name = '" + (SupportedAppName ?? "").Replace("'", "''") + "'";
             aConnection.ExecuteSEL(aSet, as_SupportedAppDetailsSQL, aWebServicesDSN, System.Reflection.MethodBase.GetCurrentMethod().Name.ToString());
 
-            if (aSet == null)
+            if (aSet == null || aSet.Tables.Count == 0)
                 return "Error in connecting to database " + System.Configuration.ConfigurationManager.AppSettings.Get("WebServicesDSN");
             if (aSet.Tables[0].Rows.Count == 0)
             {

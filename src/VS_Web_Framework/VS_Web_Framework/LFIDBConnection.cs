@@ -138,6 +138,8 @@ namespace VS_WebFramework
                      DateTime.Now.ToString() + "\n" +
                       MethodBase.GetCurrentMethod().Name.ToString() + "\n" +
                      e.Message + "\n SQL=" + aSQL + "\n");
+                if (aconn != null)
+                    closeConnection(aconn);
                 ads = null;
             }
             WebFrameworkServices.CreateDebugSQLFile(asCallerMethodName, aSQL);
@@ -148,7 +150,7 @@ namespace VS_WebFramework
         }
         public void ExecuteSEL(DataSet ads, string aSQL, string aDSNConnection, string asCallerMethodName, string createLog)
         {
-            OdbcConnection aconn;
+            OdbcConnection aconn = null;
             try
             {
 
@@ -169,6 +171,13 @@ namespace VS_WebFramework
             }
             catch (Exception ex)
             {
+                File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + "DBConnectionError.txt",
+                 "\n\n" +
+                     DateTime.Now.ToString() + "\n" +
+                      MethodBase.GetCurrentMethod().Name.ToString() + "\n" +
+                     ex.Message + "\n SQL=" + aSQL + "\n");
+                if (aconn != null)
+                    closeConnection(aconn);
                 ads = null;
             }
             WebFrameworkServices.CreateDebugSQLFile(asCallerMethodName, aSQL, createLog);
@@ -176,7 +185,7 @@ namespace VS_WebFramework
 
         public void ExecuteSEL(DataSet ads, string aSQL, string aDSNConnection, string asCallerMethodName)
         {
-            OdbcConnection aconn;
+            OdbcConnection aconn = null;
             try
             {
 
@@ -198,6 +207,13 @@ namespace VS_WebFramework
             catch (Exception e)
             {
                 string count = e.Message;
+                File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + "DBConnectionError.txt",
+                 "\n\n" +
+                     DateTime.Now.ToString() + "\n" +
+                      MethodBase.GetCurrentMethod().Name.ToString() + "\n" +
+                     e.Message + "\n SQL=" + aSQL + "\n");
+                if (aconn != null)
+                    closeConnection(aconn);
                 ads = null;
             }
             WebFrameworkServices.CreateDebugSQLFile(asCallerMethodName, aSQL);
@@ -205,7 +221,7 @@ namespace VS_WebFramework
 
         public void ExecuteSEL(DataSet ads, string aSQL, string aDSNConnection, string asCallerMethodName, List<OdbcParameter> paramterList)
         {
-            OdbcConnection aconn;
+            OdbcConnection aconn = null;
             try
             {
 
@@ -230,6 +246,13 @@ namespace VS_WebFramework
             }
             catch (Exception ex)
             {
+                File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + "DBConnectionError.txt",
+                 "\n\n" +
+                     DateTime.Now.ToString() + "\n" +
+                      MethodBase.GetCurrentMethod().Name.ToString() + "\n" +
+                     ex.Message + "\n SQL=" + aSQL + "\n");
+                if (aconn != null)
+                    closeConnection(aconn);
                 ads = null;
             }
             WebFrameworkServices.CreateDebugSQLFile(asCallerMethodName, aSQL);
@@ -278,9 +301,10 @@ namespace VS_WebFramework
 
         public string ExecuteCommandSQLServer(string asSQL, string aDSNConnection, string asCallerMethodName)
         {
+            SqlConnection sqlConnection1 = null;
             try
             {
-                SqlConnection sqlConnection1 = new SqlConnection(aDSNConnection);
+                sqlConnection1 = new SqlConnection(aDSNConnection);
                 sqlConnection1.Open();
                 SqlCommand cmd = new SqlCommand(asSQL, sqlConnection1);
                 cmd.ExecuteNonQuery();
@@ -290,6 +314,8 @@ namespace VS_WebFramework
             }
             catch (Exception ex)
             {
+                if (sqlConnection1 != null)
+                    sqlConnection1.Close();
                 return ex.Message;
             }
             WebFrameworkServices.CreateDebugSQLFile(asCallerMethodName, asSQL);
@@ -310,7 +336,7 @@ namespace VS_WebFramework
 
         public void ExecuteSEL(DataTable ads, string aSQL, string aDSNConnection, string asCallerMethodName)
         {
-            OdbcConnection aconn;
+            OdbcConnection aconn = null;
             try
             {
 
@@ -331,6 +357,13 @@ namespace VS_WebFramework
             }
             catch (Exception e)
             {
+                File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + "DBConnectionError.txt",
+                 "\n\n" +
+                     DateTime.Now.ToString() + "\n" +
+                      MethodBase.GetCurrentMethod().Name.ToString() + "\n" +
+                     e.Message + "\n SQL=" + aSQL + "\n");
+                if (aconn != null)
+                    closeConnection(aconn);
                 ads = null;
             }
             WebFrameworkServices.CreateDebugSQLFile(asCallerMethodName, aSQL);
@@ -426,6 +459,7 @@ namespace VS_WebFramework
                       MethodBase.GetCurrentMethod().Name.ToString() + "\n" +
                      e.Message + "\n SQL=" + asSQL + "\n");
                 errorMessage = e.Message;
+                closeConnection(aConn);
             }
             WebFrameworkServices.CreateDebugSQLFile(asCallerMethodName, asSQL);
             return errorMessage;
