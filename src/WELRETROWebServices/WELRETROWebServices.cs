@@ -24,11 +24,8 @@ namespace VS_WebFramework
         public string EncryptString(string DecryptString)
         {
             // Convert the input string on to a byte array        
-            string EncryString = "";
             string ResultString = string.Empty;
             Byte[] toEncryptArray;
-            toEncryptArray = new Byte[EncryString.Length];
-
             toEncryptArray = System.Text.Encoding.UTF8.GetBytes(DecryptString);
 
             /* The  ToBase64String method converts an array of 8-bit unsigned integers
@@ -102,7 +99,7 @@ namespace VS_WebFramework
 
         public void CreateDebugSQLFile(string asCallerMethodName, string aSQLStatement, string createLog)
         {
-            string as_filename = "", as_FilePattern = "";
+            string as_filename = "";
             StreamWriter sw;
 
             if (asCallerMethodName.Length == 0)
@@ -125,7 +122,7 @@ namespace VS_WebFramework
                 if (!Directory.Exists(as_filename))
                 {
                     // Try to create the directory.
-                    DirectoryInfo di = Directory.CreateDirectory(as_filename);
+                    Directory.CreateDirectory(as_filename);
                 }
             }
             catch (Exception e)
@@ -177,7 +174,7 @@ namespace VS_WebFramework
                 if (!Directory.Exists(as_filename))
                 {
                     // Try to create the directory.
-                    DirectoryInfo di = Directory.CreateDirectory(as_filename);                                       
+                    Directory.CreateDirectory(as_filename);
                 }
             }
             catch (Exception e)
@@ -226,7 +223,7 @@ namespace VS_WebFramework
                 if (!Directory.Exists(as_filename))
                 {
                     // Try to create the directory.
-                    DirectoryInfo di = Directory.CreateDirectory(as_filename);                    
+                    Directory.CreateDirectory(as_filename);
                 }
             }
             catch (Exception e)
@@ -348,8 +345,7 @@ namespace VS_WebFramework
             }
             catch (Exception ex)
             {
-                string message = ex.Message;
-                return message;
+                return ex.Message;
             }
 
         }
@@ -467,8 +463,7 @@ namespace VS_WebFramework
             }
             catch (Exception ex)
             {
-                string errorMessage = ex.Message;
-                return errorMessage;
+                return ex.Message;
             }
         }
 
@@ -528,8 +523,7 @@ namespace VS_WebFramework
             }
             catch (Exception ex)
             {
-                string message = ex.Message;
-                return message;
+                return ex.Message;
             }
 
         }

@@ -125,7 +125,6 @@ namespace VS_WebFramework
             try
             {
 
-                OdbcCommand dbCmd = new OdbcCommand(aSQL, aconn);
                 OdbcDataAdapter dbAdapter = new OdbcDataAdapter();
                 dbAdapter.SelectCommand = new OdbcCommand(aSQL, aconn);
                 dbAdapter.Fill(ads);
@@ -162,7 +161,6 @@ namespace VS_WebFramework
                 }
                 else
                 {
-                    OdbcCommand dbCmd = new OdbcCommand(aSQL, aconn);
                     OdbcDataAdapter dbAdapter = new OdbcDataAdapter();
                     dbAdapter.SelectCommand = new OdbcCommand(aSQL, aconn);
                     dbAdapter.Fill(ads);
@@ -197,7 +195,6 @@ namespace VS_WebFramework
                 }
                 else
                 {
-                    OdbcCommand dbCmd = new OdbcCommand(aSQL, aconn);
                     OdbcDataAdapter dbAdapter = new OdbcDataAdapter();
                     dbAdapter.SelectCommand = new OdbcCommand(aSQL, aconn);
                     dbAdapter.Fill(ads);
@@ -206,7 +203,6 @@ namespace VS_WebFramework
             }
             catch (Exception e)
             {
-                string count = e.Message;
                 File.AppendAllText(AppDomain.CurrentDomain.BaseDirectory + "DBConnectionError.txt",
                  "\n\n" +
                      DateTime.Now.ToString() + "\n" +
@@ -261,7 +257,6 @@ namespace VS_WebFramework
         public DataSet ExecuteSELSQLServer(string aSQL, string aDSNConnection, string asCallerMethodName)
         {
             DataSet ads = new DataSet();
-            string errorMessage;
             SqlTransaction transaction = null;
 
             using (SqlConnection connection = new SqlConnection(aDSNConnection))
@@ -281,9 +276,8 @@ namespace VS_WebFramework
                     dbAdapter.Dispose();
                     command.Dispose();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    errorMessage = e.Message;
                     ads = null;
                 }
                 finally
@@ -348,7 +342,6 @@ namespace VS_WebFramework
                 }
                 else
                 {
-                    OdbcCommand dbCmd = new OdbcCommand(aSQL, aconn);
                     OdbcDataAdapter dbAdapter = new OdbcDataAdapter();
                     dbAdapter.SelectCommand = new OdbcCommand(aSQL, aconn);
                     dbAdapter.Fill(ads);
@@ -446,7 +439,7 @@ namespace VS_WebFramework
             try
             {
                 cmd = new OdbcCommand(asSQL, aConn);
-                int liCount = cmd.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
 
                 closeConnection(aConn);
                 errorMessage = "";
@@ -485,8 +478,8 @@ namespace VS_WebFramework
                 strSQL += " and agents.active_indicator = 'Y' ";
 
                 List<OdbcParameter> parameterList = new List<OdbcParameter>();
-                parameterList.Add(new OdbcParameter("user_name", (object)aUserId ?? ""));
-                parameterList.Add(new OdbcParameter("password", (object)aPassword ?? ""));
+                parameterList.Add(new OdbcParameter("user_name", aUserId ?? ""));
+                parameterList.Add(new OdbcParameter("password", aPassword ?? ""));
 
                 ExecuteSEL(ds, strSQL, aDSNConnection, parameterList);
 
@@ -536,8 +529,8 @@ namespace VS_WebFramework
                 sqlscript += " Where user_name = ? and user_password = sf_encryptpassword(?)   and active_ind = 'Y'";
 
                 List<OdbcParameter> parameterList = new List<OdbcParameter>();
-                parameterList.Add(new OdbcParameter("user_name", (object)aUserName ?? ""));
-                parameterList.Add(new OdbcParameter("user_password", (object)aPassword ?? ""));
+                parameterList.Add(new OdbcParameter("user_name", aUserName ?? ""));
+                parameterList.Add(new OdbcParameter("user_password", aPassword ?? ""));
 
                 ExecuteSEL(ds, sqlscript, aDSNConnection, parameterList);
 
@@ -594,9 +587,9 @@ namespace VS_WebFramework
                 sqlscript +=  "    and location_staff.active_indicator = 'Y'  ";
 
                 List<OdbcParameter> parameterList = new List<OdbcParameter>();
-                parameterList.Add(new OdbcParameter("corp_code", (object)aCorpCode ?? ""));
-                parameterList.Add(new OdbcParameter("user_name", (object)aUserName ?? ""));
-                parameterList.Add(new OdbcParameter("password", (object)aPassword ?? ""));
+                parameterList.Add(new OdbcParameter("corp_code", aCorpCode ?? ""));
+                parameterList.Add(new OdbcParameter("user_name", aUserName ?? ""));
+                parameterList.Add(new OdbcParameter("password", aPassword ?? ""));
 
                 ExecuteSEL(ds, sqlscript, aDSNConnection, parameterList);
                 if (ds.Tables[0].Rows.Count == 1)
