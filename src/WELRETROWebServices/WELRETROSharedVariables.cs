@@ -44,7 +44,7 @@ namespace VS_WebFramework
             {
                 return System.Configuration.ConfigurationManager.AppSettings.Get("StaffComDSN");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return "";
             }

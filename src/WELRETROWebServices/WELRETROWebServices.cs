@@ -360,7 +360,6 @@ namespace VS_WebFramework
                 string Subject = GetXMLValue("Subject", XMLString);
                 string RecipientName = GetXMLValue("RecipientName", XMLString);
                 string Credentials = GetXMLValue("NetCredential", XMLString);
-                string Message = GetXMLValue("Message", XMLString);
                 string EnableSSL = GetXMLValue("EnableSSL", XMLString);
                 using (MailMessage mail = new MailMessage())
                 {

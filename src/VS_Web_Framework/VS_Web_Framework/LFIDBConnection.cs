@@ -215,7 +215,7 @@ namespace VS_WebFramework
             WebFrameworkServices.CreateDebugSQLFile(asCallerMethodName, aSQL);
         }
 
-        public void ExecuteSEL(DataSet ads, string aSQL, string aDSNConnection, string asCallerMethodName, List<OdbcParameter> paramterList)
+        public void ExecuteSEL(DataSet ads, string aSQL, string aDSNConnection, string asCallerMethodName, List<OdbcParameter> parameterList)
         {
             OdbcConnection aconn = null;
             try
@@ -231,8 +231,8 @@ namespace VS_WebFramework
                 {
                     OdbcCommand dbCmd = new OdbcCommand(aSQL, aconn);
 
-                    if (paramterList !=null && paramterList.Count>0)
-                    dbCmd.Parameters.AddRange(paramterList.ToArray());
+                    if (parameterList !=null && parameterList.Count>0)
+                    dbCmd.Parameters.AddRange(parameterList.ToArray());
 
                     OdbcDataAdapter dbAdapter = new OdbcDataAdapter();
                     dbAdapter.SelectCommand = dbCmd;
